@@ -7,6 +7,7 @@ using belvitor.garrono.mobile.Shared.Features.Common.API.Dto;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Requests;
 using belvitor.garrono.mobile.Shared.Components.Common.Loaders;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Responses;
+using belvitor.garrono.mobile.Shared.Features.Common.Constants;
 using belvitor.garrono.mobile.Shared.Features.Printing;
 using belvitor.garrono.mobile.Shared.Features.WorkPZs.Services;
 using Microsoft.AspNetCore.Authorization;
@@ -145,7 +146,7 @@ public sealed class Finder : ComponentBase, IDisposable
     {
         var printRes = await PrintService.PrintDefaultZplAsync(position.NumberPZP);
 
-        if (printRes != PrintResult.Success)
+        if (printRes != ZebraPrintResultStatus.Success)
         {
             ToastService.ShowError(Localizer[GlobalResources.ConnectionError]);
         }

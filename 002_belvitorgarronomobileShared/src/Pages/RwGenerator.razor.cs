@@ -3,7 +3,6 @@ using Blazored.Toast.Services;
 using belvitor.garrono.mobile.Localization.Resources;
 using belvitor.garrono.mobile.Shared.Components.Common.Dialogs;
 using belvitor.garrono.mobile.Shared.Components.Common.Loaders;
-using belvitor.garrono.mobile.Shared.Extensions;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Dto;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Requests;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Responses;
@@ -652,9 +651,9 @@ public class RwGenerator : ComponentBase, IDisposable
     {
         // Cancelling leaves the form as it is, so the user can edit it and confirm again.
         _yesNoDialog?.ShowDialog(
-            message: Localizer[GlobalResources.Question_GenerateRwErp],
-            onConfirm: async () => await HandleConfirmationApproval(),
-            onCancel: () => { }
+            question: Localizer[GlobalResources.Question_GenerateRwErp],
+            onYes: async () => await HandleConfirmationApproval(),
+            onNo: () => { }
         );
     }
 
@@ -668,7 +667,7 @@ public class RwGenerator : ComponentBase, IDisposable
         _decimalInputPopup
             ?.SetMaxValue(product.IloscDostepnaERP)
             .ShowDialog(
-                message: string.Format(
+                title: string.Format(
                     Localizer[GlobalResources.Label_RwInput],
                     product.NumerPZP,
                     product.Nazwa,

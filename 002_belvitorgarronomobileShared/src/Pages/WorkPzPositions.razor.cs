@@ -111,22 +111,22 @@ public sealed partial class WorkPzPositions : ComponentBase, IDisposable
     private void ShowPzSaveDialog()
     {
         _yesNoDialog?.ShowDialog(Localizer[GlobalResources.Question_SaveWorkPz],
-            yesAction: ShowWzInputDialog,
-            noAction: () => { });
+            onYes: ShowWzInputDialog,
+            onNo: () => { });
     }
     
     private void ShowErpDialog()
     {
         _yesNoDialog?.ShowDialog(Localizer[GlobalResources.Question_GeneratePzErp],
-            yesAction: GeneratePzErpAsync,
-            noAction: () => { });
+            onYes: GeneratePzErpAsync,
+            onNo: () => { });
     }
     
     private void ShowSkipWzDialog()
     {
         _yesNoDialog?.ShowDialog(Localizer[GlobalResources.Question_SkipWzNumber],
-            yesAction: () => SaveWorkPzAsync(),
-            noAction: () => { });
+            onYes: () => SaveWorkPzAsync(),
+            onNo: () => { });
     }
     
     private void ShowWzInputDialog()
@@ -134,8 +134,8 @@ public sealed partial class WorkPzPositions : ComponentBase, IDisposable
         // The value is read only when the user confirms, so it holds the text entered at that
         // moment.
         _stringInputPopup?.ShowDialog(Localizer[GlobalResources.Label_EnterWzNumber],
-            yesAction: () => SaveWorkPzAsync(_stringInputPopup.GetValue()),
-            noAction: ShowSkipWzDialog);
+            onConfirm: () => SaveWorkPzAsync(_stringInputPopup.GetValue()),
+            onCancel: ShowSkipWzDialog);
     }
 
     private async Task SaveWorkPzAsync(string? wzNumber = null)

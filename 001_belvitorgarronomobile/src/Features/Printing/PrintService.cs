@@ -34,7 +34,7 @@ public class PrintService : IPrintService
 
     public async Task<ZebraPrinterStatus> GetPrinterStatusAsync()
     {
-        ZebraPrinterStatus resultStatus = ZebraPrinterStatus.Unknown;
+        ZebraPrinterStatus resultStatus = ZebraPrinterStatus.UnknownError;
         // Blocking SDK calls are wrapped in Task.Run so the caller's thread is not held while the
         // printer answers.
         TcpConnection connection = new(PrinterIp, PrinterPort);
@@ -46,18 +46,18 @@ public class PrintService : IPrintService
             PrinterStatus pStatus = await Task.Run(() => { return printer.GetCurrentStatus(); });
 
             // Checks run in order and stop at the first match, so a paused printer that also has
-            // its head open reports PrinterPaused.
+            // its head open reports Paused.
             if (pStatus.isReadyToPrint)
             {
-                resultStatus = ZebraPrinterStatus.Ready;
+                resultStatus = ZebraPrinterStatus.ReadyToPrint;
             }
             else if (pStatus.isPaused)
             {
-                resultStatus = ZebraPrinterStatus.PrinterPaused;
+                resultStatus = ZebraPrinterStatus.Paused;
             }
             else if (pStatus.isHeadOpen)
             {
-                resultStatus = ZebraPrinterStatus.HeadOpened;
+                resultStatus = ZebraPrinterStatus.HeadOpen;
             }
             else if (pStatus.isPaperOut)
             {
@@ -65,16 +65,16 @@ public class PrintService : IPrintService
             }
             else
             {
-                resultStatus = ZebraPrinterStatus.UnknowError;
+                resultStatus = ZebraPrinterStatus.UnknownError;
             }
         }
         catch (ConnectionException)
         {
-            resultStatus = ZebraPrinterStatus.FailedToConnect;
+            resultStatus = ZebraPrinterStatus.ConnectionError;
         }
         catch (ZebraPrinterLanguageUnknownException)
         {
-            resultStatus = ZebraPrinterStatus.Unknown;
+            resultStatus = ZebraPrinterStatus.UnknownError;
         }
         finally
         {
@@ -103,13 +103,13 @@ public class PrintService : IPrintService
         }
         catch (ConnectionException cEx)
         {
-            return await Task.FromResult((ZebraPrintResultStatus.FailedToConnect));
+            return await Task.FromResult((ZebraPrintResultStatus.CommunicationError));
         }
         catch (Exception ex)
         {
-            // Any other failure is reported as FailedToConnect too, so callers cannot tell it
+            // Any other failure is reported as CommunicationError too, so callers cannot tell it
             // apart from a network error.
-            return await Task.FromResult((ZebraPrintResultStatus.FailedToConnect));
+            return await Task.FromResult((ZebraPrintResultStatus.CommunicationError));
 
         }
         finally

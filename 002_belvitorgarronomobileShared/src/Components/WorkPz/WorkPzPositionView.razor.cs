@@ -3,6 +3,7 @@ using belvitor.garrono.mobile.Shared.Components.Common.Dialogs;
 using belvitor.garrono.mobile.Shared.Components.Common.Loaders;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Dto;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Requests;
+using belvitor.garrono.mobile.Shared.Features.Common.Constants;
 using belvitor.garrono.mobile.Shared.Features.Printing;
 using belvitor.garrono.mobile.Shared.Features.WorkPZs.Services;
 using Microsoft.AspNetCore.Components;
@@ -155,7 +156,7 @@ public partial class WorkPzPositionView : ComponentBase
     {
         var printResult = await PrintService.PrintDefaultZplAsync(Position.NumerPZP);
 
-        if (printResult != PrintResult.Success)
+        if (printResult != ZebraPrintResultStatus.Success)
             ToastService.ShowError(Localizer[GlobalResources.ConnectionError]);
     }
 }

@@ -1,5 +1,3 @@
-using belvitor.garrono.mobile.Shared.Features.WorkPZs.Helpers;
-
 namespace belvitor.garrono.mobile.Shared.Features.Common.API.Dto
 {
     /// <summary>

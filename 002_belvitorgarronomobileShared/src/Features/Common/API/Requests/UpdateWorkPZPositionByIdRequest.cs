@@ -1,0 +1,3 @@
+namespace belvitor.garrono.mobile.Shared.Features.Common.API.Requests;
+
+public record UpdateWorkPZPositionByIdRequest(int Id);

@@ -1,0 +1,96 @@
+namespace belvitor.garrono.mobile.Localization.Resources;
+
+/// <summary>
+/// Resource keys of GlobalResources.resx beside this file; nameof makes each key equal to its
+/// constant name.
+/// </summary>
+public class GlobalResources
+{
+    public const string Api_Errors_Generic = nameof(Api_Errors_Generic);
+    public const string Api_Errors_Unauthorized = nameof(Api_Errors_Unauthorized);
+    public const string Common_Errors_MeltNumberCannotBeEmpty = nameof(Common_Errors_MeltNumberCannotBeEmpty);
+    public const string Common_Errors_NoProductFound = nameof(Common_Errors_NoProductFound);
+    public const string Common_Errors_NotFound = nameof(Common_Errors_NotFound);
+    public const string Common_Errors_SomethingWentWrong = nameof(Common_Errors_SomethingWentWrong);
+    public const string Common_Errors_TooManyCharacters = nameof(Common_Errors_TooManyCharacters);
+    public const string Common_Errors_ValueCannotBeGreaterThan = nameof(Common_Errors_ValueCannotBeGreaterThan);
+    public const string Common_Errors_ValueCannotBeZero = nameof(Common_Errors_ValueCannotBeZero);
+    public const string Common_Errors_ValueMustNotBeEmpty = nameof(Common_Errors_ValueMustNotBeEmpty);
+    public const string ConnectionError = nameof(ConnectionError);
+    public const string ContextMenu_CreateWorkPz = nameof(ContextMenu_CreateWorkPz);
+    public const string HeadOpen = nameof(HeadOpen);
+    public const string Label_ActiveGrnWorkCopies = nameof(Label_ActiveGrnWorkCopies);
+    public const string Label_Attention = nameof(Label_Attention);
+    public const string Label_Cancel = nameof(Label_Cancel);
+    public const string Label_ChooseJob = nameof(Label_ChooseJob);
+    public const string Label_ChooseWorker = nameof(Label_ChooseWorker);
+    public const string Label_Confirm = nameof(Label_Confirm);
+    public const string Label_CopiedToClipboard = nameof(Label_CopiedToClipboard);
+    public const string Label_Delete = nameof(Label_Delete);
+    public const string Label_EnterValueWithUnit = nameof(Label_EnterValueWithUnit);
+    public const string Label_EnterWzNumber = nameof(Label_EnterWzNumber);
+    public const string Label_GenerateBarcode = nameof(Label_GenerateBarcode);
+    public const string Label_GeneratePzErp = nameof(Label_GeneratePzErp);
+    public const string Label_GenerateRwErp = nameof(Label_GenerateRwErp);
+    public const string Label_IP = nameof(Label_IP);
+    public const string Label_Identifier = nameof(Label_Identifier);
+    public const string Label_InternetLostSubtitle = nameof(Label_InternetLostSubtitle);
+    public const string Label_InternetLostTitle = nameof(Label_InternetLostTitle);
+    public const string Label_Logout = nameof(Label_Logout);
+    public const string Label_MeltNumber = nameof(Label_MeltNumber);
+    public const string Label_NPD = nameof(Label_NPD);
+    public const string Label_Name = nameof(Label_Name);
+    public const string Label_No = nameof(Label_No);
+    public const string Label_Number = nameof(Label_Number);
+    public const string Label_Order = nameof(Label_Order);
+    public const string Label_Port = nameof(Label_Port);
+    public const string Label_Preview = nameof(Label_Preview);
+    public const string Label_PrinterSettings = nameof(Label_PrinterSettings);
+    public const string Label_Quantity = nameof(Label_Quantity);
+    public const string Label_QuantityAvailableErp = nameof(Label_QuantityAvailableErp);
+    public const string Label_QuantityConfirmed = nameof(Label_QuantityConfirmed);
+    public const string Label_QuantityPz = nameof(Label_QuantityPz);
+    public const string Label_QuantityReceived = nameof(Label_QuantityReceived);
+    public const string Label_RwInput = nameof(Label_RwInput);
+    public const string Label_Save = nameof(Label_Save);
+    public const string Label_SavePrinter = nameof(Label_SavePrinter);
+    public const string Label_SaveWorkPz = nameof(Label_SaveWorkPz);
+    public const string Label_SavedGrnWorkCopies = nameof(Label_SavedGrnWorkCopies);
+    public const string Label_ScanPipeBatch = nameof(Label_ScanPipeBatch);
+    public const string Label_Search = nameof(Label_Search);
+    public const string Label_ShowWorkPz = nameof(Label_ShowWorkPz);
+    public const string Label_SummaricQuantity = nameof(Label_SummaricQuantity);
+    public const string Label_Unit = nameof(Label_Unit);
+    public const string Label_Welcome_WithName = nameof(Label_Welcome_WithName);
+    public const string Label_WzHint = nameof(Label_WzHint);
+    public const string Label_Yes = nameof(Label_Yes);
+    public const string Label_YesNoDialogTitle = nameof(Label_YesNoDialogTitle);
+    public const string Login_Messages_FailGenericMessage = nameof(Login_Messages_FailGenericMessage);
+    public const string Login_Messages_Scan = nameof(Login_Messages_Scan);
+    public const string Login_Title = nameof(Login_Title);
+    public const string MacNotSupported = nameof(MacNotSupported);
+    public const string Messages_CheckingPipe = nameof(Messages_CheckingPipe);
+    public const string Messages_DispatchingRw = nameof(Messages_DispatchingRw);
+    public const string Messages_GeneratingGoodsIssue = nameof(Messages_GeneratingGoodsIssue);
+    public const string Messages_GeneratingRw = nameof(Messages_GeneratingRw);
+    public const string Messages_RwGenerated = nameof(Messages_RwGenerated);
+    public const string Messages_SubmitingGoodsIssue = nameof(Messages_SubmitingGoodsIssue);
+    public const string PageTitle_Finder = nameof(PageTitle_Finder);
+    public const string PageTitle_Order = nameof(PageTitle_Order);
+    public const string PageTitle_Orders = nameof(PageTitle_Orders);
+    public const string PageTitle_Rw = nameof(PageTitle_Rw);
+    public const string PageTitle_WorkPzPositions = nameof(PageTitle_WorkPzPositions);
+    public const string PageTitle_WorkPzs = nameof(PageTitle_WorkPzs);
+    public const string PaperOut = nameof(PaperOut);
+    public const string Paused = nameof(Paused);
+    public const string Question_CreateNewPz = nameof(Question_CreateNewPz);
+    public const string Question_GeneratePzErp = nameof(Question_GeneratePzErp);
+    public const string Question_GenerateRwErp = nameof(Question_GenerateRwErp);
+    public const string Question_SaveWorkPz = nameof(Question_SaveWorkPz);
+    public const string Question_SkipWzNumber = nameof(Question_SkipWzNumber);
+    public const string Question_Surplus = nameof(Question_Surplus);
+    public const string Question_WorkPositionDelete = nameof(Question_WorkPositionDelete);
+    public const string Question_WorkPositionSave = nameof(Question_WorkPositionSave);
+    public const string ReadyToPrint = nameof(ReadyToPrint);
+    public const string UnknownError = nameof(UnknownError);
+}

@@ -1,0 +1,106 @@
+using Android.App;
+using Android.Content;
+using belvitor.garrono.mobile;
+using belvitor.garrono.mobile.Platforms.Android;
+using Bunit;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests;
+
+/// <summary>
+/// Starts the app once as Android does (MainApplication.OnCreate on stubs/Platform) and, for each
+/// test, a freshly seeded stubs/Api on the app's configured address and a bUnit context whose
+/// services come from the app's container, one DI scope per test as one page load has.
+/// </summary>
+public abstract class AppTest : BunitContext
+{
+    private static readonly Lazy<IServiceProvider> App = new(() =>
+    {
+        Environment.SetEnvironmentVariable("BELVITOR_DATA_DIR", Directory.CreateTempSubdirectory("belvitor-data").FullName);
+        Environment.SetEnvironmentVariable("BLAZORWEBVIEW_URL", "http://127.0.0.1:0/");
+        var application = new MainApplication(IntPtr.Zero, global::Android.Runtime.JniHandleOwnership.DoNotTransfer);
+        new Instrumentation().CallApplicationOnCreate(application);
+        return Microsoft.Maui.IPlatformApplication.Current!.Services;
+    });
+
+    protected readonly Instrumentation Android = new();
+    private readonly WebApplication _api;
+    private readonly IServiceScope _scope;
+
+    protected AppTest()
+    {
+        _api = Api.ApiServer.Create(Api.ApiServer.DefaultUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"));
+        _api.StartAsync().GetAwaiter().GetResult();
+        _scope = AppServices.CreateScope();
+        Services.AddFallbackServiceProvider(_scope.ServiceProvider);
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        Platform.UiThread.Dispatcher = Renderer.Dispatcher;
+    }
+
+    protected static IServiceProvider AppServices => App.Value;
+
+    protected T Get<T>() where T : notnull => _scope.ServiceProvider.GetRequiredService<T>();
+
+    protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
+
+    /// <summary>
+    /// The app's root component, as the BlazorWebView renders it, at the given address.
+    /// </summary>
+    protected IRenderedComponent<belvitor.garrono.mobile.Shared.Routes> RenderApp(string url)
+    {
+        var app = Render<belvitor.garrono.mobile.Shared.Routes>();
+        Navigate(url);
+        return app;
+    }
+
+    protected void Navigate(string url) => Renderer.Dispatcher.InvokeAsync(() => Navigation.NavigateTo(url)).Wait();
+
+    /// <summary>
+    /// Logs in as the seeded card holder through the app's own account service and auth state.
+    /// </summary>
+    protected async Task LogInAsync(string card = Seed.Card)
+    {
+        var login = await Get<belvitor.garrono.mobile.Shared.Features.Account.Services.IAccountHttpService>()
+            .LoginAsync(new() { CardNumber = card });
+        ((belvitor.garrono.mobile.Shared.Features.Account.ICustomAuthStateProvider)Get<Microsoft.AspNetCore.Components.Authorization.AuthenticationStateProvider>())
+            .AuthenticateUser(login.Data!);
+    }
+
+    /// <summary>
+    /// MainActivity started by its launcher intent, as Android starts it.
+    /// </summary>
+    protected MainActivity StartActivity()
+    {
+        var activity = new MainActivity { Intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher) };
+        Renderer.Dispatcher.InvokeAsync(() =>
+        {
+            Android.CallActivityOnCreate(activity, null);
+            Android.CallActivityOnPostCreate(activity, null);
+        }).Wait();
+        return activity;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        if (!disposing) return;
+        _scope.Dispose();
+        _api.StopAsync().GetAwaiter().GetResult();
+        _api.DisposeAsync().AsTask().GetAwaiter().GetResult();
+    }
+}
+
+/// <summary>
+/// Values of stubs/Api/seed.json that the tests use.
+/// </summary>
+public static class Seed
+{
+    public const string Card = "04A1B2C3D4";
+    public const string UserName = "Jan Kowalski";
+    public const string PipeBatch = "PZP000000001";
+    public const string BarBatch = "PZP000000003";
+}
