@@ -65,7 +65,20 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
         builder.WebHost.UseStaticWebAssets();
         builder.WebHost.UseUrls(ConfiguredUrl);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        // The web view lives inside the app: stopping the process is the app's own business.
+        builder.Services.AddSingleton<IHostLifetime, EmbeddedLifetime>();
         _app = builder.Build();
+        _app.UseWebSockets();
+        _app.Map(BridgePath, async context =>
+        {
+            if (!context.WebSockets.IsWebSocketRequest)
+            {
+                context.Response.StatusCode = StatusCodes.Status400BadRequest;
+                return;
+            }
+            await _manager!.AttachAsync(await context.WebSockets.AcceptWebSocketAsync(), context.RequestAborted);
+        });
+        _app.Map("{**path}", ServeAsync);
         _app.Start();
 
         var bound = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
@@ -79,18 +92,6 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
             _manager.Dispatcher.InvokeAsync(() => _manager.AddRootComponentAsync(root.ComponentType!, root.Selector!, parameters)).Wait();
         }
         _manager.Navigate(view.StartPath);
-
-        _app.UseWebSockets();
-        _app.Map(BridgePath, async context =>
-        {
-            if (!context.WebSockets.IsWebSocketRequest)
-            {
-                context.Response.StatusCode = StatusCodes.Status400BadRequest;
-                return;
-            }
-            await _manager.AttachAsync(await context.WebSockets.AcceptWebSocketAsync(), context.RequestAborted);
-        });
-        _app.Run(ServeAsync);
     }
 
     public void Stop()
@@ -129,6 +130,13 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
                 await content.CopyToAsync(context.Response.Body);
             }
         }
+    }
+
+    private sealed class EmbeddedLifetime : IHostLifetime
+    {
+        public Task WaitForStartAsync(CancellationToken cancellationToken) => Task.CompletedTask;
+
+        public Task StopAsync(CancellationToken cancellationToken) => Task.CompletedTask;
     }
 
     private sealed class SocketWebViewManager(IServiceProvider provider, Dispatcher dispatcher, Uri appBaseUri,
@@ -177,6 +185,7 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
             }
             outgoing.Writer.TryComplete();
             await sender;
+            Interlocked.CompareExchange(ref _socket, null, socket);
         }
 
         private static async Task SendLoopAsync(WebSocket socket, ChannelReader<string> reader)
