@@ -6,6 +6,7 @@ using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using MudBlazor.Services;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -28,15 +29,22 @@ public abstract class AppTest : BunitContext
     });
 
     protected readonly Instrumentation Android = new();
+    private readonly List<Activity> _activities = new();
     private readonly WebApplication _api;
-    private readonly IServiceScope _scope;
+    private readonly AsyncServiceScope _scope;
 
     protected AppTest()
     {
         _api = Api.ApiServer.Create(Api.ApiServer.DefaultUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"));
         _api.StartAsync().GetAwaiter().GetResult();
-        _scope = AppServices.CreateScope();
+        _scope = AppServices.CreateAsyncScope();
         Services.AddFallbackServiceProvider(_scope.ServiceProvider);
+        // bUnit puts placeholders in front of these; the app's own come first here.
+        Services.AddSingleton(Get<Microsoft.AspNetCore.Components.Authorization.AuthenticationStateProvider>());
+        Services.AddSingleton(Get<Microsoft.AspNetCore.Authorization.IAuthorizationService>());
+        Services.AddSingleton(Get<Microsoft.AspNetCore.Authorization.IAuthorizationPolicyProvider>());
+        // MudBlazor's services call JavaScript: they take bUnit's JSInterop, not the web view's.
+        Services.AddMudServices();
         JSInterop.Mode = JSRuntimeMode.Loose;
         Platform.UiThread.Dispatcher = Renderer.Dispatcher;
     }
@@ -81,16 +89,49 @@ public abstract class AppTest : BunitContext
             Android.CallActivityOnCreate(activity, null);
             Android.CallActivityOnPostCreate(activity, null);
         }).Wait();
+        _activities.Add(activity);
         return activity;
+    }
+
+    /// <summary>
+    /// An NFC card with the given id held to the reader: Android hands the tag to the running
+    /// activity's OnNewIntent.
+    /// </summary>
+    protected Task HoldCardAsync(Activity activity, string hexId)
+    {
+        var intent = new Intent(global::Android.Nfc.NfcAdapter.ActionTagDiscovered).AddCategory(Intent.CategoryDefault);
+        intent.PutExtra(global::Android.Nfc.NfcAdapter.ExtraTag, new global::Android.Nfc.Tag(Convert.FromHexString(hexId)));
+        return Renderer.Dispatcher.InvokeAsync(() => Android.CallActivityOnNewIntent(activity, intent));
+    }
+
+    protected void Destroy(Activity activity)
+    {
+        Renderer.Dispatcher.InvokeAsync(() => Android.CallActivityOnDestroy(activity)).Wait();
+        _activities.Remove(activity);
     }
 
     protected override void Dispose(bool disposing)
     {
-        base.Dispose(disposing);
-        if (!disposing) return;
-        _scope.Dispose();
-        _api.StopAsync().GetAwaiter().GetResult();
-        _api.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        try
+        {
+            if (!disposing)
+            {
+                base.Dispose(disposing);
+                return;
+            }
+            foreach (var activity in _activities.ToList()) Destroy(activity);
+            // MudBlazor's services are disposed only asynchronously.
+            DisposeAsyncCore().AsTask().GetAwaiter().GetResult();
+        }
+        finally
+        {
+            if (disposing)
+            {
+                _scope.DisposeAsync().AsTask().GetAwaiter().GetResult();
+                _api.StopAsync().GetAwaiter().GetResult();
+                _api.DisposeAsync().AsTask().GetAwaiter().GetResult();
+            }
+        }
     }
 }
 

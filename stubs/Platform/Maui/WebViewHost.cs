@@ -94,10 +94,17 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
         _manager.Navigate(view.StartPath);
     }
 
+    /// <summary>
+    /// Returns at once: the manager's disposal needs the UI dispatcher, which is running this call.
+    /// </summary>
     public void Stop()
     {
-        _manager?.DisposeAsync().AsTask().Wait();
-        _app?.StopAsync().Wait();
+        var (manager, app) = (_manager, _app);
+        _ = Task.Run(async () =>
+        {
+            if (manager is not null) await manager.DisposeAsync();
+            if (app is not null) await app.DisposeAsync();
+        });
     }
 
     private async Task ServeAsync(HttpContext context)
