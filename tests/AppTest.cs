@@ -51,6 +51,17 @@ public abstract class AppTest : BunitContext
 
     protected static IServiceProvider AppServices => App.Value;
 
+    /// <summary>
+    /// What the API stand-in holds now.
+    /// </summary>
+    protected global::Api.State ApiState => _api.Services.GetRequiredService<global::Api.State>();
+
+    /// <summary>
+    /// Answers the open yes/no question with Yes.
+    /// </summary>
+    protected static void AnswerYes(IRenderedComponent<belvitor.garrono.mobile.Shared.Routes> app)
+        => app.WaitForElement(".dialog-overlay .btn-primary").Click();
+
     protected T Get<T>() where T : notnull => _scope.ServiceProvider.GetRequiredService<T>();
 
     protected NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();

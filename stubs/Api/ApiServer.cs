@@ -18,8 +18,9 @@ public static class ApiServer
         var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
         builder.WebHost.UseUrls(url);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
-        var app = builder.Build();
         var state = State.Load(seedPath);
+        builder.Services.AddSingleton(state);
+        var app = builder.Build();
 
         // Handlers run one at a time against the state.
         IResult Locked(Func<IResult> handler)
