@@ -6,6 +6,7 @@ using Bunit;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Xunit;
 using MudBlazor.Services;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -55,6 +56,34 @@ public abstract class AppTest : BunitContext
     /// What the API stand-in holds now.
     /// </summary>
     protected global::Api.State ApiState => _api.Services.GetRequiredService<global::Api.State>();
+
+    /// <summary>
+    /// Retries an assertion on something outside the renderer, such as another process's file.
+    /// </summary>
+    protected static void Eventually(Action assertion)
+    {
+        for (var deadline = DateTime.UtcNow.AddSeconds(10); ; Thread.Sleep(50))
+        {
+            try
+            {
+                assertion();
+                return;
+            }
+            catch (Xunit.Sdk.XunitException) when (DateTime.UtcNow < deadline)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// Waits for the element once the page's loader is gone, so that it is not re-rendered under
+    /// the test's hands.
+    /// </summary>
+    protected static AngleSharp.Dom.IElement Settled(IRenderedComponent<belvitor.garrono.mobile.Shared.Routes> app, string selector)
+    {
+        app.WaitForAssertion(() => Assert.Empty(app.FindAll(".mes-loader-overlay")));
+        return app.WaitForElement(selector);
+    }
 
     /// <summary>
     /// Answers the open yes/no question with Yes.

@@ -50,7 +50,7 @@ public class ReceiptTests : AppTest
         Assert.Equal(["W-1", "W-2"], pz.Positions.Select(p => p.MeltNumber));
         Assert.All(pz.Positions, p => Assert.Matches("^PZP0{6}\\d{3}$", p.NumerPZP));
         Assert.Equal("1", app.Find(".footer .counter").TextContent);
-        app.Find(".navigate-button").Click();
+        Settled(app, ".navigate-button").Click();
         Assert.EndsWith("/work-pzs/1", Navigation.Uri);
     }
 
@@ -79,14 +79,14 @@ public class ReceiptTests : AppTest
         app.WaitForAssertion(() => Assert.Equal(2, app.FindAll(".delete-button").Count));
         Assert.All(app.FindAll(".sumCount"), s => Assert.Equal("15", s.TextContent));
 
-        app.Find(".delete-button").Click();
+        Settled(app, ".delete-button").Click();
         AnswerYes(app);
         app.WaitForAssertion(() => Assert.Single(app.FindAll(".delete-button")));
-        app.Find(".save-button").Click();
+        Settled(app, ".save-button").Click();
         AnswerYes(app);
         app.WaitForAssertion(() => Assert.Single(app.FindAll(".generate-button")));
 
-        app.Find(".bottom-button").Click();
+        Settled(app, ".bottom-button").Click();
         AnswerYes(app);
         app.WaitForElement("#stringInput").Change("WZ/77/2026");
         app.Find(".popup .btn-confirm").Click();
@@ -95,7 +95,7 @@ public class ReceiptTests : AppTest
         Assert.Equal((WorkPZState.SavedWork, "WZ/77/2026"), (pz.State, pz.WzNumber));
         Assert.Single(pz.Positions);
 
-        app.Find(".bottom-button").Click();
+        Settled(app, ".bottom-button").Click();
         AnswerYes(app);
         app.WaitForAssertion(() => Assert.Equal(WorkPZState.GeneratedInERP, pz.State));
         Assert.NotNull(pz.PzNumer);
@@ -107,7 +107,7 @@ public class ReceiptTests : AppTest
     {
         var pzId = await WorkPzWithTwoPositionsAsync(saved: true);
         var app = RenderApp($"/work-pz-positions/{pzId}");
-        app.WaitForElement(".bottom-button").Click();
+        Settled(app, ".bottom-button").Click();
         AnswerYes(app);
 
         app.WaitForElement("#stringInput");
