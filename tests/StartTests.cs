@@ -34,4 +34,16 @@ public class StartTests : AppTest
             Assert.NotNull(scope.ServiceProvider.GetRequiredService(type));
         }
     }
+
+    [Fact]
+    public void Every_resource_key_and_work_pz_state_has_its_text()
+    {
+        var localizer = AppServices.GetRequiredService<IStringLocalizer<belvitor.garrono.mobile.Localization.Resources.GlobalResources>>();
+        var keys = typeof(belvitor.garrono.mobile.Localization.Resources.GlobalResources).GetFields()
+            .Select(f => (string)f.GetValue(null)!)
+            .Concat(Enum.GetNames<belvitor.garrono.mobile.Shared.Features.Common.API.Enums.WorkPZState>());
+
+        Assert.All(keys, key => Assert.False(localizer[key].ResourceNotFound, key));
+        Assert.Equal("Nie", localizer["Label_No"]);
+    }
 }
