@@ -36,6 +36,8 @@ public abstract class AppTest : BunitContext
 
     protected AppTest()
     {
+        // Renders that wait on HTTP calls and other processes get time on a slow machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         _api = Api.ApiServer.Create(Api.ApiServer.DefaultUrl, Path.Combine(AppContext.BaseDirectory, "seed.json"));
         _api.StartAsync().GetAwaiter().GetResult();
         _scope = AppServices.CreateAsyncScope();

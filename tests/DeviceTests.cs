@@ -44,6 +44,9 @@ public class DeviceTests : AppTest
         await app.InvokeAsync(() => dataWedge.Scan(activity.PackageName!, Seed.BarBatch));
         await app.InvokeAsync(() => { });
 
+        // A delivered scan would show the loader at once and the batch's card once found.
+        Assert.Empty(app.FindAll(".mes-loader-overlay"));
+        Thread.Sleep(500);
         Assert.Empty(app.FindAll(".card"));
         Assert.False(new Device.DataWedge().Scan(activity.PackageName!, Seed.BarBatch));
     }
