@@ -12,8 +12,6 @@ namespace Android.OS
 
         public ICollection<string> KeySet() => _values.Keys;
 
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
-
         public object? Get(string key) => _values.GetValueOrDefault(key);
 
         public void PutString(string key, string? value) => _values[key] = value;
@@ -21,8 +19,6 @@ namespace Android.OS
         public string? GetString(string key) => Get(key) as string;
 
         public void PutStringArray(string key, string[]? value) => _values[key] = value;
-
-        public string[]? GetStringArray(string key) => Get(key) as string[];
 
         public void PutBundle(string key, Bundle? value) => _values[key] = value;
 

@@ -20,14 +20,7 @@ namespace Microsoft.AspNetCore.Components.WebView.Maui
 
         public string? HostPage { get; set; }
 
-        public string StartPath { get; set; } = "/";
-
         public ObservableCollection<RootComponent> RootComponents { get; } = new();
-
-        /// <summary>
-        /// The address the page is served on once shown.
-        /// </summary>
-        public Uri? Address => _host?.Address;
 
         internal void Show(IServiceProvider services)
         {

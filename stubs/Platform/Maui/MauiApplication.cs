@@ -15,8 +15,6 @@ namespace Microsoft.Maui
         {
         }
 
-        public static MauiApplication Current { get; private set; } = null!;
-
         public IServiceProvider Services { get; protected set; } = null!;
 
         public IApplication Application { get; protected set; } = null!;
@@ -27,7 +25,6 @@ namespace Microsoft.Maui
         {
             global::Platform.Essentials.Install();
 
-            Current = this;
             IPlatformApplication.Current = this;
             var mauiApp = CreateMauiApp();
             Services = mauiApp.Services;

@@ -46,7 +46,7 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
     private WebApplication? _app;
     private SocketWebViewManager? _manager;
 
-    public Uri? Address { get; private set; }
+    private Uri? _address;
 
     /// <summary>
     /// The address to serve on: the BLAZORWEBVIEW_URL environment variable, else
@@ -82,16 +82,16 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
         _app.Start();
 
         var bound = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
-        Address = new Uri(bound.Replace("localhost", "127.0.0.1").TrimEnd('/') + "/");
+        _address = new Uri(bound.Replace("localhost", "127.0.0.1").TrimEnd('/') + "/");
 
-        _manager = new SocketWebViewManager(services, UiThread.Dispatcher, Address, _app.Environment.WebRootFileProvider,
+        _manager = new SocketWebViewManager(services, UiThread.Dispatcher, _address, _app.Environment.WebRootFileProvider,
             Path.GetFileName(view.HostPage!));
         foreach (var root in view.RootComponents)
         {
             var parameters = root.Parameters is null ? ParameterView.Empty : ParameterView.FromDictionary(root.Parameters);
             _manager.Dispatcher.InvokeAsync(() => _manager.AddRootComponentAsync(root.ComponentType!, root.Selector!, parameters)).Wait();
         }
-        _manager.Navigate(view.StartPath);
+        _manager.Navigate("/");
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ internal sealed class WebViewHost(BlazorWebView view, IServiceProvider services)
 
     private async Task ServeAsync(HttpContext context)
     {
-        var uri = new Uri(Address!, context.Request.Path.Value + context.Request.QueryString);
+        var uri = new Uri(_address!, context.Request.Path.Value + context.Request.QueryString);
         var isNavigation = !Path.HasExtension(context.Request.Path.Value);
         if (!_manager!.TryGetResponse(uri.AbsoluteUri, isNavigation, out var status, out var content, out var headers))
         {
