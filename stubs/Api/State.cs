@@ -119,12 +119,11 @@ public sealed class State
 
     public OrderLine LineOf(WorkPz pz, Position position) => OrderOf(pz).Lines.First(l => l.Id == position.ZamDosPozId);
 
-    public (WorkPz Pz, Position Position)? FindPosition(int id)
-        => WorkPzs.SelectMany(pz => pz.Positions.Select(p => (pz, p))).Where(x => x.p.Id == id)
-            .Select(x => ((WorkPz, Position)?)x).FirstOrDefault();
+    public (WorkPz Pz, Position Position)? FindPosition(int id) => Find(p => p.Id == id);
 
     public (WorkPz Pz, Position Position)? FindBatch(string pzpNumber)
-        => WorkPzs.SelectMany(pz => pz.Positions.Select(p => (pz, p)))
-            .Where(x => x.p.NumerPZP.Equals(pzpNumber, StringComparison.OrdinalIgnoreCase))
-            .Select(x => ((WorkPz, Position)?)x).FirstOrDefault();
+        => Find(p => p.NumerPZP.Equals(pzpNumber, StringComparison.OrdinalIgnoreCase));
+
+    private (WorkPz Pz, Position Position)? Find(Func<Position, bool> match)
+        => WorkPzs.SelectMany(pz => pz.Positions.Where(match).Select(p => ((WorkPz, Position)?)(pz, p))).FirstOrDefault();
 }
