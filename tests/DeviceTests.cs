@@ -14,12 +14,7 @@ public class DeviceTests : AppTest
     [Fact]
     public async Task A_scan_through_the_profile_MainActivity_configures_reaches_the_finder_lowercased()
     {
-        var dataWedge = new Device.DataWedge();
-        await LogInAsync();
-        var app = RenderApp("/finder");
-        var activity = StartActivity();
-
-        app.WaitForAssertion(() => Assert.Single(dataWedge.Profiles));
+        var (dataWedge, app, activity) = await FinderOnTheDeviceAsync();
         var profile = dataWedge.Profiles.Single();
         Assert.Equal("belviTor-GARRONO-Profile", profile.Key);
         Assert.Equal("pl.syvibex.belvitor-garrono.mobile.DW", profile.Value.IntentOutput["intent_action"]);
@@ -34,11 +29,7 @@ public class DeviceTests : AppTest
     [Fact]
     public async Task After_the_activity_is_destroyed_scans_no_longer_reach_the_app()
     {
-        var dataWedge = new Device.DataWedge();
-        await LogInAsync();
-        var app = RenderApp("/finder");
-        var activity = StartActivity();
-        app.WaitForAssertion(() => Assert.Single(dataWedge.Profiles));
+        var (dataWedge, app, activity) = await FinderOnTheDeviceAsync();
 
         Destroy(activity);
         await app.InvokeAsync(() => dataWedge.Scan(activity.PackageName!, Seed.BarBatch));
@@ -85,5 +76,18 @@ public class DeviceTests : AppTest
 
         Navigate("/main-panel");
         app.WaitForAssertion(() => Assert.DoesNotContain("Utwórz PZ roboczą", app.Markup));
+    }
+
+    /// <summary>
+    /// DataWedge running, the finder open and MainActivity started, its profile configured.
+    /// </summary>
+    private async Task<(Device.DataWedge, IRenderedComponent<belvitor.garrono.mobile.Shared.Routes>, Android.App.Activity)> FinderOnTheDeviceAsync()
+    {
+        var dataWedge = new Device.DataWedge();
+        await LogInAsync();
+        var app = RenderApp("/finder");
+        var activity = StartActivity();
+        app.WaitForAssertion(() => Assert.Single(dataWedge.Profiles));
+        return (dataWedge, app, activity);
     }
 }
