@@ -70,7 +70,7 @@ public class DeviceTests : AppTest
         app.WaitForAssertion(() => Assert.Contains("Utwórz PZ roboczą", app.Find(".top-bar .hamburger__menu .nav").TextContent));
         Assert.Contains("/printer-settings", app.Find(".top-bar .hamburger__menu a[href='/printer-settings']").GetAttribute("href"));
 
-        app.Find(".top-bar .hamburger__menu .nav a.nav-link:not([href])").Click();
+        await app.Find(".top-bar .hamburger__menu .nav a.nav-link:not([href])").ClickAsync();
         app.WaitForAssertion(() => Assert.Equal("1", app.Find(".footer .counter").TextContent));
         Assert.Single(ApiState.WorkPzs, p => p.OrderId == 2 && p.State == WorkPZState.InWork);
 

@@ -21,13 +21,13 @@ public class DialogTests : AppTest
         await host.InvokeAsync(() => popup.SetMaxValue(5).ShowDialog("Podaj <b>ilość</b>", () => confirmed++, () => { }));
         Assert.Equal("ilość", host.Find(".popup-content label b").TextContent);
 
-        Confirm(host, "#decimalInput", "0");
+        await ConfirmAsync(host, "#decimalInput", "0");
         Assert.Contains("Wartość musi być większa od zera.", host.Markup);
-        Confirm(host, "#decimalInput", "6");
+        await ConfirmAsync(host, "#decimalInput", "6");
         Assert.Contains("Wartość nie może być większa niż 5.", host.Markup);
         Assert.Equal(0, confirmed);
 
-        Confirm(host, "#decimalInput", "5");
+        await ConfirmAsync(host, "#decimalInput", "5");
         Assert.Equal((1, 5m), (confirmed, popup.GetValue()));
         Assert.Empty(host.FindAll(".popup"));
     }
@@ -39,13 +39,13 @@ public class DialogTests : AppTest
         var confirmed = 0;
         await host.InvokeAsync(() => popup.ShowDialog("Numer WZ", () => confirmed++, () => { }));
 
-        Confirm(host, "#stringInput", "   ");
+        await ConfirmAsync(host, "#stringInput", "   ");
         Assert.Contains("Wartość nie może być pusta.", host.Markup);
-        Confirm(host, "#stringInput", new string('W', 31));
+        await ConfirmAsync(host, "#stringInput", new string('W', 31));
         Assert.Contains("Za dużo znaków (maksymalnie 30).", host.Markup);
         Assert.Equal(0, confirmed);
 
-        Confirm(host, "#stringInput", new string('W', 30));
+        await ConfirmAsync(host, "#stringInput", new string('W', 30));
         Assert.Equal(1, confirmed);
     }
 
@@ -57,15 +57,15 @@ public class DialogTests : AppTest
         await host.InvokeAsync(() => popup.ShowDialog("Podaj ilość [m]", () => confirmed++, () => { }));
 
         host.Find("#textInput").Change("W-1");
-        Confirm(host, "#decimalInput", "0");
+        await ConfirmAsync(host, "#decimalInput", "0");
         Assert.Contains("Wartość musi być większa od zera.", host.Markup);
         host.Find("#textInput").Change("  ");
-        Confirm(host, "#decimalInput", "2.5");
+        await ConfirmAsync(host, "#decimalInput", "2.5");
         Assert.Contains("Numer wytopu nie może być pusty.", host.Markup);
         Assert.Equal(0, confirmed);
 
         host.Find("#textInput").Change("W-1");
-        Confirm(host, "#decimalInput", "2.5");
+        await ConfirmAsync(host, "#decimalInput", "2.5");
         Assert.Equal((1, 2.5m, "W-1"), (confirmed, popup.GetValue(), popup.GetTextValue()));
     }
 
@@ -80,7 +80,7 @@ public class DialogTests : AppTest
         await menu.InvokeAsync(() => builder.ContextMenu = menu.Instance);
         await menu.InvokeAsync(() => builder.AddMenuItem("save", "Po", () => { }));
         Assert.Equal(["Przed", "Po"], menu.FindAll(".nav span").Select(s => s.TextContent));
-        menu.Find(".nav a").Click();
+        await menu.Find(".nav a").ClickAsync();
         Assert.Equal(1, clicked);
 
         await menu.InvokeAsync(builder.ClearMenuItems);
@@ -99,9 +99,9 @@ public class DialogTests : AppTest
         return (host, host.FindComponent<T>().Instance);
     }
 
-    private static void Confirm(IRenderedComponent<Bunit.Rendering.ContainerFragment> host, string input, string value)
+    private static async Task ConfirmAsync(IRenderedComponent<Bunit.Rendering.ContainerFragment> host, string input, string value)
     {
-        host.Find(input).Change(value);
-        host.Find(".btn-confirm").Click();
+        await host.Find(input).ChangeAsync(value);
+        await host.Find(".btn-confirm").ClickAsync();
     }
 }

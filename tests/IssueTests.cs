@@ -18,13 +18,13 @@ public class IssueTests : AppTest
 
         app.WaitForElement(".search__input input").Change("pzp000000003");
         app.Find(".search-button").Click();
-        Settled(app, ".card").Click();
+        await Settled(app, ".card").ClickAsync();
 
         var details = app.Find(".popup-content").TextContent;
         Assert.Contains("Pręt fi 20", details);
         Assert.Contains("W-3301", details);
         Assert.Contains("ZD/2026/0002", details);
-        app.Find(".popup-content .goto").Click();
+        await app.Find(".popup-content .goto").ClickAsync();
         Assert.EndsWith("/work-pz-positions/2", Navigation.Uri);
     }
 
@@ -51,13 +51,13 @@ public class IssueTests : AppTest
 
         Settled(app, ".bottom-button").Click();
         AnswerYes(app);
-        app.WaitForElement("#decimalInput").Change("26");
-        app.Find(".popup .btn-confirm").Click();
+        await app.WaitForElement("#decimalInput").ChangeAsync("26");
+        await app.Find(".popup .btn-confirm").ClickAsync();
         app.WaitForAssertion(() => Assert.Contains("Wartość nie może być większa niż 25.", app.Markup));
         Assert.Empty(ApiState.GoodsIssues);
 
-        app.Find("#decimalInput").Change("10");
-        app.Find(".popup .btn-confirm").Click();
+        await app.Find("#decimalInput").ChangeAsync("10");
+        await app.Find(".popup .btn-confirm").ClickAsync();
         app.WaitForAssertion(() => Assert.Contains("Dokument RW został wygenerowany.", app.Markup));
         Assert.Equal(15, Assert.Single(ApiState.GoodsIssues).Batch.AvailableErp);
     }

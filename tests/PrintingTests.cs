@@ -13,11 +13,11 @@ public class PrintingTests : AppTest
     {
         await LogInAsync();
         var app = RenderApp("/printer-settings");
-        void Check(int port, string text, string icon)
+        async Task Check(int port, string text, string icon)
         {
             app.WaitForElement("#printerIp").Change("127.0.0.1");
             app.Find("#printerPort").Change(port.ToString());
-            app.Find(".printer-settings > button").Click();
+            await app.Find(".printer-settings > button").ClickAsync();
             app.WaitForAssertion(() => Assert.Equal(text, app.Find(".status-message h3").TextContent), TimeSpan.FromSeconds(10));
             Assert.Equal(icon, app.Find(".status-message .material-icons").TextContent);
         }
@@ -32,10 +32,10 @@ public class PrintingTests : AppTest
                  })
         {
             using var printer = new PrinterProcess(flags);
-            Check(printer.Port, text, icon);
+            await Check(printer.Port, text, icon);
         }
         var closedPort = PrinterProcess.ClosedPort();
-        Check(closedPort, "Błąd połączenia z drukarką.", "error");
+        await Check(closedPort, "Błąd połączenia z drukarką.", "error");
 
         var restarted = new PrintService();
         Assert.Equal(("127.0.0.1", closedPort), (restarted.PrinterIp, restarted.PrinterPort));
@@ -60,13 +60,13 @@ public class PrintingTests : AppTest
         var app = RenderApp("/work-pz-positions/1");
         var position = ApiState.WorkPzs.Single(p => p.Id == 1).Positions[0];
 
-        Settled(app, ".generate-button").Click();
+        await Settled(app, ".generate-button").ClickAsync();
         Eventually(() => Assert.Contains($"^FD{Seed.PipeBatch}^FS", printer.Labels));
         Assert.Single(printer.Labels.Split("^XZ", StringSplitOptions.RemoveEmptyEntries), l => l.Contains("^XA"));
         Assert.Equal(1, position.BarcodesPrinted);
 
         Get<IPrintService>().SetCurrentPrinter("127.0.0.1", PrinterProcess.ClosedPort());
-        Settled(app, ".generate-button").Click();
+        await Settled(app, ".generate-button").ClickAsync();
         app.WaitForAssertion(() => Assert.Contains("Błąd połączenia z drukarką.", app.Markup), TimeSpan.FromSeconds(10));
         Assert.Equal(2, position.BarcodesPrinted);
     }
@@ -80,7 +80,7 @@ public class PrintingTests : AppTest
         var app = RenderApp("/finder");
         app.WaitForElement(".search__input input").Change(Seed.BarBatch);
         app.Find(".search-button").Click();
-        Settled(app, ".card").Click();
+        await Settled(app, ".card").ClickAsync();
 
         app.Find(".popup-content .generate").Click();
 

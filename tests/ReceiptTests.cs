@@ -19,12 +19,12 @@ public class ReceiptTests : AppTest
         string[] Listed() => app.FindAll(".order__item p").Select(p => p.TextContent).ToArray();
 
         app.WaitForAssertion(() => Assert.Equal(["ZD/2026/0003", "ZD/2026/0002", "ZD/2026/0001"], Listed()));
-        app.Find(".search__input input").Input("hutamet");
+        await app.Find(".search__input input").InputAsync("hutamet");
         Assert.Equal(["ZD/2026/0002"], Listed());
-        app.Find(".search__input input").Input("0001");
+        await app.Find(".search__input input").InputAsync("0001");
         Assert.Equal(["ZD/2026/0001"], Listed());
 
-        app.Find(".order__item").Click();
+        await app.Find(".order__item").ClickAsync();
         Assert.EndsWith("/order/1/ZD%2F2026%2F0001", Navigation.Uri);
         app.WaitForAssertion(() => Assert.Contains("Zamówienie ZD/2026/0001", app.Markup));
     }
@@ -50,7 +50,7 @@ public class ReceiptTests : AppTest
         Assert.Equal(["W-1", "W-2"], pz.Positions.Select(p => p.MeltNumber));
         Assert.All(pz.Positions, p => Assert.Matches("^PZP0{6}\\d{3}$", p.NumerPZP));
         Assert.Equal("1", app.Find(".footer .counter").TextContent);
-        Settled(app, ".navigate-button").Click();
+        await Settled(app, ".navigate-button").ClickAsync();
         Assert.EndsWith("/work-pzs/1", Navigation.Uri);
     }
 
@@ -67,7 +67,7 @@ public class ReceiptTests : AppTest
         Assert.Contains("Wygenerowana w ERP", items[1].TextContent);
         Assert.Contains("PZ/2026/0100", items[1].TextContent);
 
-        items[1].Click();
+        await items[1].ClickAsync();
         Assert.EndsWith("/work-pz-positions/1", Navigation.Uri);
     }
 
@@ -88,8 +88,8 @@ public class ReceiptTests : AppTest
 
         Settled(app, ".bottom-button").Click();
         AnswerYes(app);
-        app.WaitForElement("#stringInput").Change("WZ/77/2026");
-        app.Find(".popup .btn-confirm").Click();
+        await app.WaitForElement("#stringInput").ChangeAsync("WZ/77/2026");
+        await app.Find(".popup .btn-confirm").ClickAsync();
         app.WaitForAssertion(() => Assert.Contains("Generuj PZ w ERP", app.Find(".bottom-button").TextContent));
         var pz = ApiState.WorkPzs.Single(p => p.Id == pzId);
         Assert.Equal((WorkPZState.SavedWork, "WZ/77/2026"), (pz.State, pz.WzNumber));
@@ -111,7 +111,7 @@ public class ReceiptTests : AppTest
         AnswerYes(app);
 
         app.WaitForElement("#stringInput");
-        app.Find(".popup .btn-cancel").Click();
+        await app.Find(".popup .btn-cancel").ClickAsync();
         app.WaitForAssertion(() => Assert.Contains("bez numeru WZ", app.Find(".dialog-body").TextContent));
         AnswerYes(app);
 
