@@ -1,3 +1,6 @@
+using belvitor.garrono.mobile.Shared.Features.Account;
+using belvitor.garrono.mobile.Shared.Features.Account.Services;
+using belvitor.garrono.mobile.Shared.Features.Orders.Services;
 using Bunit;
 using Microsoft.AspNetCore.Components.Authorization;
 using Xunit;
@@ -47,6 +50,8 @@ public class AccountTests : AppTest
     public async Task Logout_signs_out_and_returns_to_the_login_page()
     {
         await LogInAsync();
+        var orders = Get<IOrderHttpService>();
+        Assert.True((await orders.GetOrdersAsync()).IsSuccess);
         var app = RenderApp("/main-panel");
         app.WaitForAssertion(() => Assert.Contains("Witaj", app.Markup));
 
@@ -55,6 +60,23 @@ public class AccountTests : AppTest
 
         app.WaitForAssertion(() => Assert.Contains("Przyłóż kartę do czytnika.", app.Markup));
         var state = await Get<AuthenticationStateProvider>().GetAuthenticationStateAsync();
+        Assert.False(state.User.Identity!.IsAuthenticated);
+        // The same service no longer sends the signed-out user's token.
+        Assert.True((await orders.GetOrdersAsync()).IsFailure);
+    }
+
+    [Fact]
+    public async Task The_custom_auth_interface_signs_in_and_out_the_state_the_app_reads()
+    {
+        var login = await Get<IAccountHttpService>().LoginAsync(new() { CardNumber = Seed.Card });
+        var auth = Get<ICustomAuthStateProvider>();
+
+        auth.AuthenticateUser(login.Data!);
+        var state = await Get<AuthenticationStateProvider>().GetAuthenticationStateAsync();
+        Assert.Equal(Seed.UserName, state.User.Identity!.Name);
+
+        auth.LogoutUser();
+        state = await Get<AuthenticationStateProvider>().GetAuthenticationStateAsync();
         Assert.False(state.User.Identity!.IsAuthenticated);
     }
 }

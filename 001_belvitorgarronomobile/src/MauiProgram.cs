@@ -49,7 +49,7 @@ namespace belvitor.garrono.mobile
 			});
 			builder.Services.AddBlazoredToast();
 			builder.Services.AddScoped<AuthenticationStateProvider, CustomAuthenticationStateProvider>();
-			builder.Services.AddScoped<ICustomAuthStateProvider, CustomAuthenticationStateProvider>();
+			builder.Services.AddScoped(services => (ICustomAuthStateProvider)services.GetRequiredService<AuthenticationStateProvider>());
 
 			HttpDependencyInjection.AddHttpServices(builder.Services);
 

@@ -31,16 +31,15 @@ public class ProductHttpService : BaseHttpService, IProductHttpService
         => await GetAsync<IEnumerable<int>>(new Uri($"{_apiPrefix}/pipe/classes", UriKind.Relative));
 
     /// <summary>
-    /// pzpNumber is inserted into the path unescaped; characters such as '/' or '?' would alter the
-    /// route.
+    /// pzpNumber is escaped into one path segment, so characters such as '/' or '?' keep the route.
     /// </summary>
     public async Task<ApiResponse<ProductDto>> GetProduct(string pzpNumber)
-        => await GetAsync<ProductDto>(new Uri($"{_apiPrefix}/product/{pzpNumber}", UriKind.Relative));
+        => await GetAsync<ProductDto>(new Uri($"{_apiPrefix}/product/{Uri.EscapeDataString(pzpNumber)}", UriKind.Relative));
 
     /// <summary>
     /// Returns the server's yes/no answer for one number, whereas GetPipeClassIdsAsync fetches the
     /// whole class list.
     /// </summary>
     public async Task<ApiResponse<bool>> IsPzpPipeClass(string pzpNumber)
-        => await GetAsync<bool>(new Uri($"{_apiPrefix}/product/is-pipe/{pzpNumber}", UriKind.Relative));
+        => await GetAsync<bool>(new Uri($"{_apiPrefix}/product/is-pipe/{Uri.EscapeDataString(pzpNumber)}", UriKind.Relative));
 }

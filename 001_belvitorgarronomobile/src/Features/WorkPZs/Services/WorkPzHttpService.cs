@@ -45,7 +45,7 @@ public class WorkPzHttpService : BaseHttpService, IWorkPzHttpService
         => await PostAsync(new Uri($"/v1/api/pz/delivery-document", UriKind.Relative), request);
 
     public async Task<ApiResponse<IEnumerable<WorkPzPositionDetailsDto>>> GetDetailsByCode(GetDetailsByCodeRequest request)
-        => await GetAsync<IEnumerable<WorkPzPositionDetailsDto>>(new Uri($"/v1/api/pz/position-details/{request.Code}", UriKind.Relative));
+        => await GetAsync<IEnumerable<WorkPzPositionDetailsDto>>(new Uri($"/v1/api/pz/position-details/{Uri.EscapeDataString(request.Code)}", UriKind.Relative));
 
     public async Task<ApiResponse<WorkPZDto>> GetWorkPzById(int id)
         => await GetAsync<WorkPZDto>(new Uri($"{_apiPrefix}/workpz/{id}", UriKind.Relative));

@@ -175,8 +175,8 @@ public class BaseHttpService : IBaseHttpService
     }
 
     /// <summary>
-    /// Runs before each request. With no token the existing header is left as is, so a token set
-    /// earlier stays on the shared client.
+    /// Runs before each request. With no token the header is cleared, so a token set before a
+    /// logout is not sent again.
     /// </summary>
     private async Task AddAuthorizationHeaderAsync()
     {
@@ -184,7 +184,11 @@ public class BaseHttpService : IBaseHttpService
 
         string? accessToken = authState.User.FindFirst("AccessToken")?.Value;
 
-        if (string.IsNullOrEmpty(accessToken)) return;
+        if (string.IsNullOrEmpty(accessToken))
+        {
+            _httpClient.DefaultRequestHeaders.Authorization = null;
+            return;
+        }
 
         // Written to DefaultRequestHeaders, so the value applies to every later request through
         // this client instance, not only the current one.
