@@ -62,6 +62,23 @@ public class IssueTests : AppTest
         Assert.Equal(15, Assert.Single(ApiState.GoodsIssues).Batch.AvailableErp);
     }
 
+    [Fact]
+    public async Task Rw_for_a_batch_scanned_over_a_typed_one_goes_out_with_the_scanned_batchs_melt_number()
+    {
+        var dataWedge = new Device.DataWedge();
+        await LogInAsync();
+        var app = await FillRwAsync(Seed.PipeBatch);
+        var activity = StartActivity();
+        app.WaitForAssertion(() => Assert.Single(dataWedge.Profiles));
+
+        await app.InvokeAsync(() => dataWedge.Scan(activity.PackageName!, "PZP000000002"));
+        AnswerYes(app);
+
+        app.WaitForAssertion(() => Assert.Contains("Dokument RW został wygenerowany.", app.Markup));
+        var rw = Assert.Single(ApiState.Rws);
+        Assert.Equal(("PZP000000002", "W-2612"), (rw.PzpNumber, rw.MeltNumber));
+    }
+
     /// <summary>
     /// The RW page with a job and a worker chosen and the batch typed; leaving the field looks up
     /// its melt number.

@@ -30,6 +30,19 @@ public class ReceiptTests : AppTest
     }
 
     [Fact]
+    public async Task An_order_without_a_document_id_opens_too()
+    {
+        ApiState.Orders.Single(o => o.Id == 2).DokIdm = null!;
+        await LogInAsync();
+        var app = RenderApp("/orders");
+        app.WaitForAssertion(() => Assert.Equal(3, app.FindAll(".order__item").Count));
+
+        await app.FindAll(".order__item")[1].ClickAsync();
+        Assert.EndsWith("/order/2/", Navigation.Uri);
+        app.WaitForAssertion(() => Assert.Contains("Pręt fi 20", app.Find(".items").TextContent));
+    }
+
+    [Fact]
     public async Task Receiving_a_line_creates_a_work_pz_on_request_then_adds_to_it_asking_about_a_surplus()
     {
         await LogInAsync();

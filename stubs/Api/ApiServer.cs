@@ -200,7 +200,7 @@ public static class ApiServer
         app.MapPost("/v1/api/rw/from-pzp", (CreateGoodsIssueFromPzPositionRequest request) => Locked(() =>
         {
             if (CheckIssue(state, request, out var batch, out var quantity) is { } error) return error;
-            state.Rws.Add(new State.CreateRw(state.Rws.Count + 1, batch.NumerPZP, request.OrderId, request.WorkerId, quantity, request.Annotation));
+            state.Rws.Add(new State.CreateRw(state.Rws.Count + 1, batch.NumerPZP, request.OrderId, request.WorkerId, quantity, request.MeltNumber, request.Annotation));
             return Ok();
         }));
 

@@ -92,7 +92,7 @@ public sealed class State
     [JsonIgnore] public List<GoodsIssue> GoodsIssues { get; } = [];
     [JsonIgnore] public List<CreateRw> Rws { get; } = [];
 
-    public sealed record CreateRw(int Id, string PzpNumber, int JobId, int WorkerId, decimal Quantity, string? Annotation);
+    public sealed record CreateRw(int Id, string PzpNumber, int JobId, int WorkerId, decimal Quantity, string? MeltNumber, string? Annotation);
 
     public static State Load(string path)
     {

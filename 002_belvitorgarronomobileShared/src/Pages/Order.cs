@@ -26,7 +26,7 @@ namespace belvitor.garrono.mobile.Shared.Pages;
 /// escaped document identifier, which is only used in the title.
 /// </summary>
 [Authorize]
-[Route("/order/{orderId:int}/{orderIdm}")]
+[Route("/order/{orderId:int}/{orderIdm?}")]
 public sealed class Order : ComponentBase, IDisposable
 {
     /// <summary>
@@ -52,9 +52,9 @@ public sealed class Order : ComponentBase, IDisposable
 
     /// <summary>
     /// The orders list escapes this segment with Uri.EscapeDataString, so it is unescaped here
-    /// before display. The route requires the segment, so it is not null while the page is routed.
+    /// before display. An order without a document identifier comes with the segment empty.
     /// </summary>
-    private string OrderIdmDecoded => Uri.UnescapeDataString(OrderIdm!);
+    private string OrderIdmDecoded => Uri.UnescapeDataString(OrderIdm ?? string.Empty);
 
     /// <summary>
     /// Notes in the InWork state count as active; every other state counts as saved, so the two
@@ -165,9 +165,16 @@ public sealed class Order : ComponentBase, IDisposable
     {
         _mainLoader?.ShowLoader();
 
-        // Callers reach this only after finding an in-work note or after creating one. Creating
-        // reloads _grnWorkCopies, so the new note is in the list.
+        // Callers reach this after finding an in-work note or after creating one. Creating reloads
+        // _grnWorkCopies, but a failed reload leaves the new note out of the list.
         var currentPz = _grnWorkCopies.FirstOrDefault(x => x.State == WorkPZState.InWork);
+
+        if (currentPz is null)
+        {
+            ToastService.ShowError(Localizer[GlobalResources.Common_Errors_SomethingWentWrong]);
+            _mainLoader?.HideLoader();
+            return;
+        }
 
         // The order link comes from the note's OrderId, not the page's OrderId. When no melt
         // number was entered, a fixed placeholder text is stored instead.
@@ -175,7 +182,7 @@ public sealed class Order : ComponentBase, IDisposable
         {
             IsSaved = false,
             ProductId = receivedPosition.Item1.WytworId,
-            WorkPzId = currentPz!.Id,
+            WorkPzId = currentPz.Id,
             Quantity = receivedPosition.Item2,
             ZamDostId = currentPz.OrderId,
             ZamDostPozId = receivedPosition.Item1.Id,

@@ -45,9 +45,13 @@ public class Orders : ComponentBase
             if (orders.IsSuccess)
             {
                 // filteredOrders starts as the full list, so all orders show before any search is
-                // typed. On failure the lists stay empty.
+                // typed. On failure the lists stay empty and the error is shown.
                 CurrentOrders = orders.Data!;
                 filteredOrders = CurrentOrders;
+            }
+            else
+            {
+                ToastService.ShowError(orders.Error?.Detail ?? Localizer[GlobalResources.Common_Errors_SomethingWentWrong]);
             }
 
             _mainLoader?.HideLoader();
@@ -75,11 +79,11 @@ public class Orders : ComponentBase
 
     /// <summary>
     /// Escaped so any character in the identifier fits in one route segment; the order page
-    /// unescapes it for display.
+    /// unescapes it for display. An order without one gets an empty segment.
     /// </summary>
     private async Task HandleOrderClick(OrderDto order)
     {
-        var orderIdmEncoded = Uri.EscapeDataString(order.DokIdm);
+        var orderIdmEncoded = Uri.EscapeDataString(order.DokIdm ?? string.Empty);
         NavigationManager.NavigateTo($"/order/{order.Id}/{orderIdmEncoded}");
     }
 

@@ -241,6 +241,8 @@ public class RwGenerator : ComponentBase, IDisposable
 
     protected override async Task OnInitializedAsync()
     {
+        // Yields first, so the first render captures the loader before it is shown.
+        await Task.Yield();
         _mainLoader?.ShowLoader();
 
         await LoadJobs();
@@ -553,8 +555,8 @@ public class RwGenerator : ComponentBase, IDisposable
 
     /// <summary>
     /// Scanner callback. While the scan field has focus, hardware scans are dropped so they cannot
-    /// overwrite what the user is typing. No melt number lookup happens here, so a scan opens the
-    /// confirmation only if a melt number is already filled in.
+    /// overwrite what the user is typing. The scanned batch's melt number is looked up as on
+    /// leaving the field, so a scan opens the confirmation only if that batch has one.
     /// </summary>
     private async void OnZebraScan(ScannerObject scannerObject)
     {
@@ -565,7 +567,10 @@ public class RwGenerator : ComponentBase, IDisposable
         }
 
         _scannedText = scannerObject.Data;
-        // Renders the scanned code before the confirmation dialog can appear over it.
+        _meltNumber = string.Empty;
+        await OnScanInputBlur();
+        // Renders the scanned code and its melt number before the confirmation dialog can appear
+        // over them.
         StateHasChanged();
 
         if (ValidateFields())

@@ -112,7 +112,7 @@ public partial class WorkPzPositionView : ComponentBase
         StateHasChanged();
         
         if (OnPositionSave.HasDelegate)
-            await OnPositionSave.InvokeAsync();
+            await OnPositionSave.InvokeAsync(Position);
     }
 
     /// <summary>

@@ -112,6 +112,9 @@ public class DecimalInputPopup : ComponentBase
         _value = 1;
         _title = title;
         StateHasChanged();
+        // StateHasChanged only queues the render while another one runs; yielding lets it run, so
+        // the field is there to focus.
+        await Task.Yield();
 
         await _inputField!.FocusAsync();
     }
@@ -125,6 +128,7 @@ public class DecimalInputPopup : ComponentBase
         _value = 1;
         _title = title;
         StateHasChanged();
+        await Task.Yield();
 
         await _inputField!.FocusAsync();
     }
@@ -138,6 +142,7 @@ public class DecimalInputPopup : ComponentBase
         _value = 1;
         _title = title;
         StateHasChanged();
+        await Task.Yield();
 
         await _inputField!.FocusAsync();
     }
