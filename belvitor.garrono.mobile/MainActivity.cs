@@ -4,6 +4,7 @@ using Android.Content.PM;
 using Android.Nfc;
 using Android.OS;
 using Android.Util;
+using belvitor.garrono.mobile.Shared.Features.Common.Constants;
 using belvitor.garrono.mobile.Shared.Features.Common.Services.Nfc;
 using Microsoft.Extensions.DependencyInjection;
 using Java.Lang;
@@ -15,7 +16,7 @@ namespace belvitor.garrono.mobile
 	public class MainActivity : MauiAppCompatActivity
 	{
 		private INfcService _nfcService;
-		private belvitor.garrono.mobile.Platforms.Android.DWIntentReceiver _dwIntentReceiver;
+		private Platforms.Android.DWIntentReceiver _dwIntentReceiver;
 
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
@@ -45,14 +46,14 @@ namespace belvitor.garrono.mobile
 			if (intent?.Action == NfcAdapter.ActionTagDiscovered)
 			{
 				Tag tag;
-				if ((int)Build.VERSION.SdkInt >= 33) // TIRAMISU
+				if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
 				{
-					tag = intent.GetParcelableExtra("android.nfc.extra.TAG", Java.Lang.Class.FromType(typeof(Tag))) as Tag;
+					tag = intent.GetParcelableExtra(NfcAdapter.ExtraTag, Java.Lang.Class.FromType(typeof(Tag))) as Tag;
 				}
 				else
 				{
 #pragma warning disable CA1422
-					tag = intent.GetParcelableExtra("android.nfc.extra.TAG") as Tag;
+					tag = intent.GetParcelableExtra(NfcAdapter.ExtraTag) as Tag;
 #pragma warning restore CA1422
 				}
 				if (tag != null)
@@ -66,8 +67,8 @@ namespace belvitor.garrono.mobile
 		private void CreateDefaultDataWedgeProfile()
 		{
 			Intent broadcastIntent = new Intent();
-			broadcastIntent.SetAction("com.symbol.datawedge.api.ACTION");
-			broadcastIntent.PutExtra("com.symbol.datawedge.api.CREATE_PROFILE", "belviTor-GARRONO-Profile");
+			broadcastIntent.SetAction(DataWedge.Action);
+			broadcastIntent.PutExtra(DataWedge.CreateProfileExtra, DataWedge.DefaultMesProfileName);
 			this.SendBroadcast(broadcastIntent);
 			Log.Debug("MainActivity", "CreateDefaultDataWedgeProfile: Profile creation intent sent.");
 		}
@@ -76,46 +77,46 @@ namespace belvitor.garrono.mobile
 		{
 			// Configure profile:
 			Bundle appDetails = new Bundle();
-			appDetails.PutString("PACKAGE_NAME", PackageName);
-			appDetails.PutStringArray("ACTIVITY_LIST", new string[] { "*" });
+			appDetails.PutString(DataWedge.PackageName, PackageName);
+			appDetails.PutStringArray(DataWedge.ActivityList, new string[] { "*" });
 
 			// Configure intent output plugin parameters
 			Bundle plParams = new Bundle();
-			plParams.PutString("intent_output_enabled", "true");
-			plParams.PutString("intent_action", "pl.syvibex.belvitor-garrono.mobile.DW");
-			plParams.PutString("intent_category", Intent.CategoryDefault);
-			plParams.PutString("intent_delivery", "2");
+			plParams.PutString(DataWedge.IntentOutput, "true");
+			plParams.PutString(DataWedge.IntentAction, DataWedge.ScanAction);
+			plParams.PutString(DataWedge.IntentCategory, Intent.CategoryDefault);
+			plParams.PutString(DataWedge.IntentDelivery, DataWedge.Delivery_Broadcast);
 
 			// Configure intent output plugin
 			Bundle pluginConfig = new Bundle();
-			pluginConfig.PutString("PLUGIN_NAME", "INTENT");
-			pluginConfig.PutString("RESET_CONFIG", "true");
-			pluginConfig.PutBundle("PARAM_LIST", plParams);
+			pluginConfig.PutString(DataWedge.PluginName, "INTENT");
+			pluginConfig.PutString(DataWedge.ResetConfig, "true");
+			pluginConfig.PutBundle(DataWedge.ParamList, plParams);
 
 			// Combine plugin configuration
 			Bundle profileConfig = new Bundle();
-			profileConfig.PutString("PROFILE_NAME", "belviTor-GARRONO-Profile");
-			profileConfig.PutString("CONFIG_MODE", "UPDATE");
-			profileConfig.PutBundle("PLUGIN_CONFIG", pluginConfig);
-			profileConfig.PutParcelableArray("APP_LIST", new Bundle[] { appDetails });
+			profileConfig.PutString(DataWedge.ProfileName, DataWedge.DefaultMesProfileName);
+			profileConfig.PutString(DataWedge.ConfigMode, "UPDATE");
+			profileConfig.PutBundle(DataWedge.PluginConfig, pluginConfig);
+			profileConfig.PutParcelableArray(DataWedge.AppList, new Bundle[] { appDetails });
 
 			// Create configuration broadcast
 			Intent i = new Intent();
-			i.SetAction("com.symbol.datawedge.api.ACTION");
-			i.PutExtra("com.symbol.datawedge.api.SET_CONFIG", profileConfig);
+			i.SetAction(DataWedge.Action);
+			i.PutExtra(DataWedge.SetConfigExtra, profileConfig);
 			this.SendBroadcast(i);
 			Log.Debug("MainActivity", "ConfigureDataWedgeProfileApps: Profile apps configuration intent sent.");
 		}
 
 		private void RegisterDataWedgeReceiver()
 		{
-			_dwIntentReceiver = new belvitor.garrono.mobile.Platforms.Android.DWIntentReceiver();
+			_dwIntentReceiver = new Platforms.Android.DWIntentReceiver();
 			var filter = new IntentFilter();
 			filter.AddCategory(Intent.CategoryDefault);
-			filter.AddAction("pl.syvibex.belvitor-garrono.mobile.DW");
-			filter.AddAction("com.zebra.sensors");
+			filter.AddAction(DataWedge.ScanAction);
+			filter.AddAction(DataWedge.ZebraSensors);
 
-			if ((int)Build.VERSION.SdkInt >= 33) // Android 13+
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu) // Android 13+
 			{
 				RegisterReceiver(_dwIntentReceiver, filter, ReceiverFlags.Exported);
 			}

@@ -1,11 +1,12 @@
 using Android.App;
 using Android.Content;
 using Java.Lang;
+using belvitor.garrono.mobile.Shared.Features.Common.Constants;
 
 namespace belvitor.garrono.mobile.Platforms.Android
 {
 	[BroadcastReceiver(Exported = true, Enabled = true)]
-	[IntentFilter(["pl.syvibex.belvitor-garrono.mobile.DW"])]
+	[IntentFilter([DataWedge.ScanAction])]
 	public class DWIntentReceiver : BroadcastReceiver
 	{
 		public override void OnReceive(Context? context, Intent? intent)
@@ -17,8 +18,8 @@ namespace belvitor.garrono.mobile.Platforms.Android
 
 			var scanner = IPlatformApplication.Current.Services.GetRequiredService<Shared.Features.DataWedge.Services.IDWScanner>();
 
-			var type = intent.GetStringExtra("com.symbol.datawedge.label_type") ?? string.Empty;
-			var data = intent.GetStringExtra("com.symbol.datawedge.data_string")?.ToLower() ?? string.Empty;
+			var type = intent.GetStringExtra(DataWedge.ScanLabelType) ?? string.Empty;
+			var data = intent.GetStringExtra(DataWedge.ScanDataKey)?.ToLower() ?? string.Empty;
 
 			var scannerObject = new Shared.Features.DataWedge.Models.ScannerObject(type, data);
 			scanner.OnNewScan(scannerObject);
