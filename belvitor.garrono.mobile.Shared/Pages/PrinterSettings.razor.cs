@@ -20,7 +20,7 @@ namespace belvitor.garrono.mobile.Shared.Pages
         public required IStringLocalizer<GlobalResources> Localizer { get; set; }
         
         private string printerIp =  string.Empty;
-        private int printerPort = 9100;
+        private int printerPort = Zebra.DEFAULT_ZPL_TCP_PORT;
         private bool isLoading = false;
         private string msg = string.Empty;
         private string statusIcon;
@@ -31,7 +31,7 @@ namespace belvitor.garrono.mobile.Shared.Pages
             // On first run nothing is stored yet, so the address starts empty and the port starts
             // at 9100.
             printerIp = Preferences.Get("PrinterIp", string.Empty);
-            printerPort = Preferences.Get("PrinterPort", 9100);
+            printerPort = Preferences.Get("PrinterPort", Zebra.DEFAULT_ZPL_TCP_PORT);
 
             base.OnInitialized();
         }

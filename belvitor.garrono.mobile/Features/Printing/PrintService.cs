@@ -22,7 +22,7 @@ public class PrintService : IPrintService
         // Saved printer settings are read once at construction; port 9100 is used when none was
         // stored.
         var ip = Preferences.Get("PrinterIp", string.Empty);
-        var port = Preferences.Get("PrinterPort", 9100);
+        var port = Preferences.Get("PrinterPort", Shared.Features.Common.Constants.Zebra.DEFAULT_ZPL_TCP_PORT);
         SetCurrentPrinter(ip, port);
     }
 
@@ -42,8 +42,8 @@ public class PrintService : IPrintService
         try
         {
             await Task.Run(() => { connection.Open(); });
-            ZebraPrinter printer = await Task.Run(() => { return ZebraPrinterFactory.GetInstance(connection); });
-            PrinterStatus pStatus = await Task.Run(() => { return printer.GetCurrentStatus(); });
+            ZebraPrinter printer = await Task.Run(() => ZebraPrinterFactory.GetInstance(connection));
+            PrinterStatus pStatus = await Task.Run(() => printer.GetCurrentStatus());
 
             // Checks run in order and stop at the first match, so a paused printer that also has
             // its head open reports Paused.
@@ -101,22 +101,21 @@ public class PrintService : IPrintService
             // that a label came out.
             await Task.Run(() => { connection.Write(System.Text.Encoding.UTF8.GetBytes(zplData)); });
         }
-        catch (ConnectionException cEx)
+        catch (ConnectionException)
         {
-            return await Task.FromResult((ZebraPrintResultStatus.CommunicationError));
+            return ZebraPrintResultStatus.CommunicationError;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             // Any other failure is reported as CommunicationError too, so callers cannot tell it
             // apart from a network error.
-            return await Task.FromResult((ZebraPrintResultStatus.CommunicationError));
-
+            return ZebraPrintResultStatus.CommunicationError;
         }
         finally
         {
             await Task.Run(() => { connection.Close(); });
         }
 
-        return await Task.FromResult((ZebraPrintResultStatus.Success));
+        return ZebraPrintResultStatus.Success;
     }
 }
