@@ -1,6 +1,7 @@
 using System.Security.Claims;
 using belvitor.garrono.mobile.Shared.Features.Account;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Responses;
+using belvitor.garrono.mobile.Shared.Features.Common.Constants;
 using Microsoft.AspNetCore.Components.Authorization;
 using Sentry;
 
@@ -31,10 +32,10 @@ public class CustomAuthenticationStateProvider : AuthenticationStateProvider, IC
         {
             new(ClaimTypes.NameIdentifier, login.Id.ToString()),
             new(ClaimTypes.Name, login.Login),
-            new("AcsCardNumber", "TODO"),
-            new("AccessToken", login.Token),
-            new("FullName", login.Login),
-            new("ErpId", login.ERPId?.ToString() ?? string.Empty),
+            new(MesClaims.AcsCardNumber, "TODO"),
+            new(MesClaims.AccessToken, login.Token),
+            new(MesClaims.FullName, login.Login),
+            new(MesClaims.ErpId, login.ERPId?.ToString() ?? string.Empty),
         };
 
         // Supplying an authentication type is what marks this identity as authenticated.
@@ -65,7 +66,7 @@ public class CustomAuthenticationStateProvider : AuthenticationStateProvider, IC
                 Username = login.Login,
                 Other = new Dictionary<string, string>
                 {
-                    { "ErpId", login.ERPId?.ToString() ?? string.Empty }
+                    { MesClaims.ErpId, login.ERPId?.ToString() ?? string.Empty }
                 }
             };
         });

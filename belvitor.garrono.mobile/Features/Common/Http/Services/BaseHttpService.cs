@@ -3,6 +3,7 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using belvitor.garrono.mobile.Localization.Resources;
 using belvitor.garrono.mobile.Shared.Features.Common.API.Responses;
+using belvitor.garrono.mobile.Shared.Features.Common.Constants;
 using belvitor.garrono.mobile.Shared.Features.Common.Services.Http;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.Localization;
@@ -182,7 +183,7 @@ public class BaseHttpService : IBaseHttpService
     {
         var authState = await _authStateProvider.GetAuthenticationStateAsync();
 
-        string? accessToken = authState.User.FindFirst("AccessToken")?.Value;
+        string? accessToken = authState.User.FindFirst(MesClaims.AccessToken)?.Value;
 
         if (string.IsNullOrEmpty(accessToken))
         {
