@@ -287,15 +287,15 @@ public class RwGenerator : ComponentBase, IDisposable
 
     private async Task LoadWorkers()
     {
-        var jobs = await JobHttpService.GetWorkersAsync();
-        if (jobs.IsSuccess)
+        var workers = await JobHttpService.GetWorkersAsync();
+        if (workers.IsSuccess)
         {
             // Workers keep the order the server returned them in.
-            _workers = jobs.Data ?? Array.Empty<WorkerRwDto>();
+            _workers = workers.Data ?? Array.Empty<WorkerRwDto>();
         }
         else
         {
-            ToastService.ShowError(jobs.Error?.Detail ?? Localizer[GlobalResources.Api_Errors_Generic]);
+            ToastService.ShowError(workers.Error?.Detail ?? Localizer[GlobalResources.Api_Errors_Generic]);
         }
     }
 
