@@ -34,10 +34,9 @@ namespace belvitor.garrono.mobile
 					fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
 				});
 
-			IConfigurationRoot config;
 			var assembly = Assembly.GetExecutingAssembly();
 			using var stream = assembly.GetManifestResourceStream("appsettings.json");
-			config = new ConfigurationBuilder().AddJsonStream(stream).Build();
+			var config = new ConfigurationBuilder().AddJsonStream(stream).Build();
 			builder.Configuration.AddConfiguration(config);
 
 			builder.Services.AddMudServices();
@@ -54,7 +53,7 @@ namespace belvitor.garrono.mobile
 			HttpDependencyInjection.AddHttpServices(builder.Services);
 
 			builder.Services.AddSingleton<IPrintService, PrintService>();
-			builder.Services.AddSingleton<ContextMenuBuilder, ContextMenuBuilder>();
+			builder.Services.AddSingleton<ContextMenuBuilder>();
 			builder.Services.AddSingleton<INfcService, NfcService>();
 			builder.Services.AddSingleton<IDWScanner, DWScannerService>();
 			builder.Services.AddMauiBlazorWebView();

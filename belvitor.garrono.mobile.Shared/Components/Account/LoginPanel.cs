@@ -14,7 +14,7 @@ using belvitor.garrono.mobile.Shared.Features.Account.Services;
 
 namespace belvitor.garrono.mobile.Shared.Components.Account;
 
-public sealed partial class LoginPanel : ComponentBase, IDisposable, IComponent
+public sealed partial class LoginPanel : ComponentBase, IDisposable
 {
     private MainLoader _mainLoader = default!;
     private string _errorMsg = string.Empty;

@@ -130,10 +130,8 @@ public class OrderPositionGrnView : ComponentBase
 
     private async Task HandlePositionConfirmation()
     {
-        decimal quantity;
-
         // A missing popup or null value counts as zero and is rejected below.
-        quantity = _confirmationPopup?.GetValue() ?? 0;
+        var quantity = _confirmationPopup?.GetValue() ?? 0;
 
         if (quantity == 0)
         {

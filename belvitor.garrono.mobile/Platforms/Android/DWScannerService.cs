@@ -1,10 +1,11 @@
 using belvitor.garrono.mobile.Shared.Features.DataWedge.Models;
+using belvitor.garrono.mobile.Shared.Features.DataWedge.Services;
 using Microsoft.AspNetCore.Components;
 
 
 namespace belvitor.garrono.mobile.Platforms.Android
 {
-	public class DWScannerService : belvitor.garrono.mobile.Shared.Features.DataWedge.Services.IDWScanner
+	public class DWScannerService : IDWScanner
 	{
 		private EventCallback<ScannerObject> OnNewScanCallback = new();
 		public void OnNewScan(ScannerObject scannerObject)

@@ -3,6 +3,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 namespace belvitor.garrono.mobile.Shared.Components.Common.Controls;
 
-public partial class Arrow : ComponentBase, IComponent
+public partial class Arrow : ComponentBase
 {
 }

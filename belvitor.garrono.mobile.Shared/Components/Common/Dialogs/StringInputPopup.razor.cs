@@ -96,7 +96,7 @@ namespace belvitor.garrono.mobile.Shared.Components.Common.Dialogs
             // resource text.
             if (_value?.Count() > 30)
             {
-                ToastService.ShowError(string.Format(Localizer[GlobalResources.Common_Errors_TooManyCharacters], (30)));
+                ToastService.ShowError(string.Format(Localizer[GlobalResources.Common_Errors_TooManyCharacters], 30));
                 return;
             }
 
