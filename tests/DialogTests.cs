@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests;
 
 /// <summary>
-/// The dialogs' own rules, which the jobs rest on, and the context menu that pages feed.
+/// The dialogs' own rules and the context menu that pages feed.
 /// </summary>
 public class DialogTests : AppTest
 {
