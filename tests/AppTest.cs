@@ -136,6 +136,17 @@ public abstract class AppTest : BunitContext
     }
 
     /// <summary>
+    /// DataWedge running and MainActivity started over the rendered app, its profile configured.
+    /// </summary>
+    protected (Device.DataWedge DataWedge, MainActivity Activity) StartOnTheDevice(IRenderedComponent<belvitor.garrono.mobile.Shared.Routes> app)
+    {
+        var dataWedge = new Device.DataWedge();
+        var activity = StartActivity();
+        app.WaitForAssertion(() => Assert.Single(dataWedge.Profiles));
+        return (dataWedge, activity);
+    }
+
+    /// <summary>
     /// An NFC card with the given id held to the reader: Android hands the tag to the running
     /// activity's OnNewIntent.
     /// </summary>

@@ -83,11 +83,9 @@ public class DeviceTests : AppTest
     /// </summary>
     private async Task<(Device.DataWedge, IRenderedComponent<belvitor.garrono.mobile.Shared.Routes>, Android.App.Activity)> FinderOnTheDeviceAsync()
     {
-        var dataWedge = new Device.DataWedge();
         await LogInAsync();
         var app = RenderApp("/finder");
-        var activity = StartActivity();
-        app.WaitForAssertion(() => Assert.Single(dataWedge.Profiles));
+        var (dataWedge, activity) = StartOnTheDevice(app);
         return (dataWedge, app, activity);
     }
 }

@@ -65,11 +65,9 @@ public class IssueTests : AppTest
     [Fact]
     public async Task Rw_for_a_batch_scanned_over_a_typed_one_goes_out_with_the_scanned_batchs_melt_number()
     {
-        var dataWedge = new Device.DataWedge();
         await LogInAsync();
         var app = await FillRwAsync(Seed.PipeBatch);
-        var activity = StartActivity();
-        app.WaitForAssertion(() => Assert.Single(dataWedge.Profiles));
+        var (dataWedge, activity) = StartOnTheDevice(app);
 
         await app.InvokeAsync(() => dataWedge.Scan(activity.PackageName!, "PZP000000002"));
         AnswerYes(app);
